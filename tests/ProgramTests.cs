@@ -61,5 +61,11 @@ namespace CyclePump.Tests
             Assert.Contains("COM3", program.StandardError.ReadToEnd());
             Assert.DoesNotContain("pin 70", output);
         }
+
+        [Fact]
+        public void GetStringReadsTheShippedString()
+        {
+            Assert.Equal("CyclePump", Resources.GetString(Resources.StringResources.String1));
+        }
     }
 }
