@@ -24,7 +24,7 @@ namespace CyclePump.Tests
         }
 
         [Fact]
-        public void CycleJogsTheDriveOutAndBackWithTheValveClosedThenOpen()
+        public async Task CycleJogsTheDriveOutAndBackWithTheValveClosedThenOpen()
         {
             string stop = "MO=1;JV=0;BG;ST;MO=0;", extend = "MO=0;UM=2;MO=1;JV=16666;BG;", retract = "MO=0;UM=2;MO=1;JV=-16666;BG;";
             string folder = Directory.CreateTempSubdirectory().FullName;
@@ -35,11 +35,12 @@ namespace CyclePump.Tests
             var got = new StringBuilder();
             var output = new StringBuilder();
             var buffer = new char[256];
-            bool retracted = Task.Run(() =>
+            var read = Task.Run(() =>
             {
                 while (!got.ToString().Contains(retract)) got.Append(buffer, 0, drive.StandardOutput.Read(buffer, 0, buffer.Length));
                 while (!output.ToString().Contains("Retractinng")) output.AppendLine(program.StandardOutput.ReadLine());
-            }).Wait(TimeSpan.FromSeconds(90));
+            });
+            bool retracted = await Task.WhenAny(read, Task.Delay(TimeSpan.FromSeconds(90))) == read;
             program.Kill();
             drive.Kill();
 
