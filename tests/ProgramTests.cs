@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -29,7 +28,7 @@ namespace CyclePump.Tests
             string stop = "MO=1;JV=0;BG;ST;MO=0;", extend = "MO=0;UM=2;MO=1;JV=16666;BG;", retract = "MO=0;UM=2;MO=1;JV=-16666;BG;";
             string folder = Directory.CreateTempSubdirectory().FullName;
             var drive = Start(Path.Combine(Root, "stubs/elmo-drive"), "", folder);
-            while (!File.Exists(Path.Combine(folder, "COM3"))) Thread.Sleep(100);
+            while (!File.Exists(Path.Combine(folder, "COM3")) && !drive.HasExited) await Task.Delay(100);
             var clock = Stopwatch.StartNew();
             var program = StartProgram(folder);
             var got = new StringBuilder();
