@@ -38,8 +38,8 @@ namespace CyclePump
 
 
             SPI.Configuration SPIparam = new SPI.Configuration(SPI_CS_pin: Cpu.Pin.GPIO_Pin1, SPI_CS_Active_State: false,
-                                                SPI_CS_Setup_Time: (uint)0, SPI_CS_Hold_Time: (uint)0,
-                                                SPI_Mode: true, SPI_MSB_First: false, SPI_Data_Rate: (uint)1000,
+                                                SPI_CS_Setup_Time: 0, SPI_CS_Hold_Time: 0,
+                                                SPI_Mode: true, SPI_MSB_First: false, SPI_Data_Rate: 1000,
                                                 SPI_Module: SPI.SPI_module.SPI2);
             SPI UpdateSPI = new SPI(SPIparam);
 
@@ -64,7 +64,7 @@ namespace CyclePump
             for (j = 0; j < nCycles; j++)
             {
 
-                cycleCounter = (int)(j + 1);
+                cycleCounter = j + 1;
                 Debug.Print("Cycle number " + cycleCounter.ToString() + " of " + nCycles.ToString());
 
                 closeValve();
