@@ -12,7 +12,7 @@ namespace CyclePump
     {
 
         public static String speedCPSstring;
-        static OutputPort valveOpen;
+        static OutputPort valvePort;
 
         static SerialPort terminalPort = new SerialPort("COM3", 19200, Parity.None, 8, StopBits.One);
 
@@ -33,7 +33,7 @@ namespace CyclePump
 
             // The pin starts high, which closeValve also writes, so the valve is closed from the
             // moment the port exists.
-            valveOpen = new OutputPort((Cpu.Pin)70, true);
+            valvePort = new OutputPort((Cpu.Pin)70, true);
             closeValve();
 
 
@@ -143,12 +143,12 @@ namespace CyclePump
         /// </summary>
         public static void openValve()
         {
-            valveOpen.Write(false);
+            valvePort.Write(false);
         }
 
         public static void closeValve()
         {
-            valveOpen.Write(true);
+            valvePort.Write(true);
         }
 
     }
